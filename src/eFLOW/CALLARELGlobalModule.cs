@@ -1,0 +1,78 @@
+using System;
+using TiS.Core.eFlowAPI;
+
+namespace eFLOW
+{
+	/// <summary>
+	/// Summary description for CALLARELGlobalModule.
+	/// </summary>
+	public class CALLARELGlobalModule
+	{
+		public CALLARELGlobalModule()
+		{ }
+
+      /// <summary>
+      /// Writes the source, stack trace and message as one fatal-error log line under the CALLAREL
+      /// source.
+      /// </summary>
+      public static void LogError(Exception ErrorObject, TisClientServicesModule CSM, string src, string fnc)
+      {
+         string tmpSource = ErrorObject.Source;
+         string tmpMessage = ErrorObject.Message;
+         string tmpDLL = ErrorObject.StackTrace;
+
+         CSM.Logger.RequestMessageLog(src + "(" + fnc + "): Error (source:" + tmpSource + ";dll:" + tmpDLL + ") - " + tmpMessage + "." + Environment.NewLine, "CALLAREL", TisCALLARELMessageType.FatalError, 0, 0);
+      }
+
+      /// <summary>
+      /// Prida exceptnuti do exceptnuti strance
+      /// </summary>
+      /// <param name="FieldData"></param>
+      /// <param name="FieldDataException"></param>
+      /// <returns></returns>
+      public static bool DefineFieldDataException(ITisFieldData FieldData, string FieldDataException)
+      {
+         //Prida exceptnuti do seznamu tagu dane stranky
+         //vraci zda byla metoda provedena
+         Int16 i = (Int16)FieldData.NumberOfSpecialTags;
+         // A tag already present is not added again, so the method returns false and the tag count
+         // stays the same.
+         if (IsFieldDataExceptionDefined(FieldData, FieldDataException)) return false;
+         // The count grows by one before the write, so the new tag goes to the old last index;
+         // e.g. with 2 tags the new one is stored at index 2.
+         FieldData.NumberOfSpecialTags = i + 1;
+         FieldData.set_SpecialTags(i, FieldDataException);
+         return true;
+      }
+
+      /// <summary>
+      /// Je-ly exceptnuti jiz definovano
+      /// </summary>
+      /// <param name="FieldData"></param>
+      /// <param name="FieldDataException"></param>
+      /// <returns></returns>
+      public static bool IsFieldDataExceptionDefined(ITisFieldData FieldData, string FieldDataException)
+      {
+         //Vraci zda je hodnota v tagu exceptn definov.
+         Int32 i = FieldData.NumberOfSpecialTags;
+         for (Int16 j = 0; j < i; j++)
+            if (FieldData.get_SpecialTags(j) == FieldDataException) return true;
+
+         return false;
+      }
+
+      /// <summary>
+      /// The parameter is passed as a single path; any failure during the delete is swallowed and
+      /// reported as false.
+      /// </summary>
+      public static bool SafeDeleteFiles(string inFileMask)
+      {
+         try
+         {
+            System.IO.File.Delete(inFileMask);
+            return true;
+         }
+         catch { return false; }
+      }
+	}
+}
