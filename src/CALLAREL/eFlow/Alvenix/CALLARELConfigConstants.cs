@@ -12,7 +12,7 @@ namespace CALLAREL.eFlow.Alvenix
       /// Name of the configuration file read by CALLARELConfig, for example for the ListEFI
       /// templates in DualMatch.
       /// </summary>
-      string ISCSConfigConstants.GetConfigFileName()
+      public string GetConfigFileName()
       {
          return "CALLARELConfig.Alvenix.config";
       }

@@ -8,9 +8,7 @@ using TiS.Core.eFlowAPI.Events.Definitions;
 using CALLAREL.eFlow.ValidationUtility;
 using System.Windows.Forms;
 using System.Data.SqlTypes;
-using TiS.Core.StationDeclaration.Portals.StariDeclaration.v3_19;
 using System.Text.RegularExpressions;
-using TiS.Core.PlatformRuntime.Interfaces.Data.ObjectSets;
 
 namespace CALLAREL.eFlow.Alvenix
 {

@@ -1,12 +1,9 @@
 using System;
 using System.Security.Authentication;
 using TiS.Core.eFlowAPI;
-using TiS.Core.eDataLayerAPI;
 
 using TiS.Core.eFlowAPI.Events;
-using TiS.Imaging;
 
-using CCTGenericTools;
 
 namespace CALLAREL.eFlow.Alvenix
 {

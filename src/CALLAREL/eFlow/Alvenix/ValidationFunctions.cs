@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using TiS.Core.eFlowAPI;
 using TiS.Core.eFlowAPI.Events;
-using CCTGenericTools;
 using CALLAREL.eFlow.ValidationUtility;
 using System.Data.SqlClient;
 

@@ -5,7 +5,7 @@ using CALLAREL.eFlow.ValidationUtility;
 
 namespace CALLAREL.eFlow.ValidationUtility
 {
-  internal static class DefConfig
+  public static class DefConfig
   {
     public static Dictionary<string, CALLARELFormConfigReader> formConfigReaders = new Dictionary<string, CALLARELFormConfigReader>();
 

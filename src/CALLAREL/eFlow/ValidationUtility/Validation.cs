@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Linq;
 using System.Text;
-using CALLAREL.eFlow.Utilities;
 
 namespace CALLAREL.eFlow.ValidationUtility
 {
