@@ -1,0 +1,77 @@
+using System.IO;
+using CALLAREL.eFlow.Alvenix;
+using CALLAREL.eFlow.ValidationUtility;
+using Xunit;
+
+namespace CALLAREL.Tests
+{
+   public class DictionaryTests
+   {
+      public DictionaryTests()
+      {
+         Assert.NotNull(DictionaryServer.ConnectionString);
+         eFLOW.CheckProvider.softChecker.Clear();
+      }
+
+      [Theory]
+      [InlineData("Praha", 0, null)]
+      [InlineData("praha", 0, null)]
+      [InlineData("Ostrava", 2, "Hodnota není ve slovníku.")]
+      public void SoftCheckCityLooksUpTheObecDictionary(string city, int expected, string message)
+      {
+         var batch = new Batch();
+         var field = batch.Field("Obec", city);
+         int result = 0;
+
+         new ValidationFunctions().SoftCheckCity(batch.Csm, field, city, ref result);
+
+         Assert.Equal(expected, result);
+         Assert.Equal(message, field.Setup.get_LinkedRuleByIndex(0).GetParameter("InvalidMessage"));
+      }
+
+      [Fact]
+      public void NameScoreCountsFrequentNamesIgnoringAccents()
+      {
+         var functions = new ValidationFunctions();
+
+         Assert.Equal(60, functions.GetPC_Jmeno("JIRI", 0));
+         Assert.Equal(60, functions.GetNC_Jmeno("Řídký", 0));
+      }
+
+      [Fact]
+      public void UniversalDictionaryFromDefSuggestsTheDictionaryWord()
+      {
+         string folder = Path.Combine(Path.GetTempPath(), "formdef");
+         Directory.CreateDirectory(folder);
+         File.WriteAllText(Path.Combine(folder, "Form_SML.xls.xml"),
+            "<Workbook xmlns='urn:schemas-microsoft-com:office:spreadsheet' xmlns:ss='urn:schemas-microsoft-com:office:spreadsheet'><Worksheet ss:Name='Def'><Table>" +
+            "<Row><Cell><Data ss:Type='String'>FieldName</Data></Cell><Cell><Data ss:Type='String'>DictionaryName</Data></Cell></Row>" +
+            "<Row><Cell><Data ss:Type='String'>Mesto</Data></Cell><Cell><Data ss:Type='String'> Mesta </Data></Cell></Row>" +
+            "</Table></Worksheet></Workbook>");
+         DefConfig.Initialize(folder, "SML");
+         string hit = "brno", miss = "runtá";
+
+         Assert.Equal("", Validation.ValidateUniversalDictionaryFromDef("SML", "Mesto", new CALLARELConfigConstants(), ref hit));
+         Assert.Equal("Tato hodnota není ve slovníku.", Validation.ValidateUniversalDictionaryFromDef("SML", "mesto", new CALLARELConfigConstants(), ref miss));
+         Assert.Equal("BRUNTÁL", miss);
+         Assert.Null(DefConfig.GetConfigValue("SML", "DictionaryName", "Ulice"));
+      }
+
+      [Theory]
+      [InlineData("11", "")]
+      [InlineData("4", "Neplatná hodnota, zkontolujte správnost součtu.")]
+      [InlineData("16", "Hodnota překročila maximum.")]
+      public void OmrSumIsMadeOfDictionaryValues(string value, string expected)
+      {
+         Assert.Equal(expected, Validation.ValidateOmr("Vzdelani", ref value, new CALLARELConfigConstants()));
+         Assert.Equal(expected, Validation.ValidateOmr("Vzdelani", ref value, new CALLARELConfigConstants(), true));
+      }
+
+      [Fact]
+      public void OmrByDictionaryTakesEachListedValue()
+      {
+         Assert.Equal("", Validation.ValidateOmrByDictionary("SML", "Vzdelani", "1, 8", new CALLARELConfigConstants()));
+         Assert.Equal("Neplatná hodnota, zkontolujte správnost součtu.", Validation.ValidateOmrByDictionary("SML", "Vzdelani", "1 3", new CALLARELConfigConstants()));
+      }
+   }
+}
