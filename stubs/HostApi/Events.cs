@@ -81,7 +81,7 @@ namespace TiS.Applications.eFlowProcessShell
 
 namespace TiS.DataEntry.DataAccess.Interfaces
 {
-   public enum ValidStatus { NotDone, FailedValidation }
+   public enum ValidStatus { NotDone, Valid, FailedValidation }
 
    public interface IValidatable { ValidStatus ValidStatus { get; set; } }
 

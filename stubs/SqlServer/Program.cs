@@ -7,12 +7,12 @@ namespace SqlServerStandIn
 {
    public static class Program
    {
-      /// <summary>Usage: SqlServer.exe PORT DATABASE-FILE|:memory: [SCRIPT.sql ...]</summary>
+      /// <summary>Usage: SqlServer.exe PORT DATABASE-FILE|:memory: [SCRIPT.sql|TABLE.csv ...]</summary>
       public static int Main(string[] args)
       {
          if (args.Length < 2)
          {
-            Console.Error.WriteLine("usage: SqlServer.exe PORT DATABASE-FILE|:memory: [SCRIPT.sql ...]");
+            Console.Error.WriteLine("usage: SqlServer.exe PORT DATABASE-FILE|:memory: [SCRIPT.sql|TABLE.csv ...]");
             return 2;
          }
          var server = new TdsServer(int.Parse(args[0]), args[1], args.Skip(2).ToArray());

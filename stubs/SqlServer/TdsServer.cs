@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -22,7 +23,8 @@ namespace SqlServerStandIn
       private readonly object dbLock = new object();
 
       /// <param name="databaseFile">SQLite database file, or :memory:</param>
-      /// <param name="scripts">T-SQL scripts run at start (the schema, then any data)</param>
+      /// <param name="scripts">Run at start, in order: T-SQL scripts (the schema), and .csv files of
+      /// rows for the table the file is named after (first line the column names, ';' between values)</param>
       public TdsServer(int port, string databaseFile, params string[] scripts)
       {
          SqlTranslator.Register();
@@ -30,15 +32,37 @@ namespace SqlServerStandIn
          db.Open();
          foreach (string script in scripts)
          {
-            using (var cmd = db.CreateCommand())
+            if (script.EndsWith(".csv", StringComparison.OrdinalIgnoreCase)) LoadRows(script);
+            else
             {
-               cmd.CommandText = SqlTranslator.Translate(File.ReadAllText(script));
-               cmd.ExecuteNonQuery();
+               using (var cmd = db.CreateCommand())
+               {
+                  cmd.CommandText = SqlTranslator.Translate(File.ReadAllText(script));
+                  cmd.ExecuteNonQuery();
+               }
             }
          }
          listener = new TcpListener(IPAddress.Loopback, port);
          listener.Start();
          new Thread(AcceptClients) { IsBackground = true }.Start();
+      }
+
+      private void LoadRows(string file)
+      {
+         string[] lines = File.ReadAllLines(file);
+         string[] columns = lines[0].Split(';');
+         string sql = string.Format("INSERT INTO \"{0}\" (\"{1}\") VALUES (@p{2})", Path.GetFileNameWithoutExtension(file),
+            string.Join("\", \"", columns), string.Join(", @p", Enumerable.Range(0, columns.Length)));
+         foreach (string line in lines.Skip(1).Where(line => line.Trim().Length > 0))
+         {
+            using (var cmd = db.CreateCommand())
+            {
+               cmd.CommandText = sql;
+               string[] values = line.Split(';');
+               for (int i = 0; i < columns.Length; i++) cmd.Parameters.AddWithValue("@p" + i, values[i]);
+               cmd.ExecuteNonQuery();
+            }
+         }
       }
 
       public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
