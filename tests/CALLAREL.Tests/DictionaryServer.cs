@@ -27,11 +27,11 @@ namespace CALLAREL.Tests
          string cs = "Data Source=127.0.0.1," + server.Port + ";User ID=test;Password=test";
          Run(cs, "INSERT INTO DictionaryList (ID, Name) VALUES (@p0, @p1)", 1, "Obec");
          Run(cs, "INSERT INTO DictionaryList (ID, Name) VALUES (@p0, @p1)", 2, "Mesta");
-         string word = "INSERT INTO Dictionary (ID, ID_dict, Value, Original, Occurrences) VALUES (@p0, @p1, @p2, 1, 20)";
-         Run(cs, word, 1, 1, "Praha");
-         Run(cs, word, 2, 1, "Plzeň");
-         Run(cs, word, 3, 2, "Brno");
-         Run(cs, word, 4, 2, "Bruntál");
+         string word = "INSERT INTO Dictionary (ID, ID_dict, Value, Original, Occurrences) VALUES (@p0, @p1, @p2, @p3, 20)";
+         Run(cs, word, 1, 1, "Praha", false);
+         Run(cs, word, 2, 1, "Plzeň", true);
+         Run(cs, word, 3, 2, "Brno", true);
+         Run(cs, word, 4, 2, "Bruntál", true);
          foreach (string kod in new[] { "1", "2", "8" })
             Run(cs, "INSERT INTO OmrJapanDictionary (FieldName, Kod) VALUES (@p0, @p1)", "Vzdelani", kod);
          string name = "INSERT INTO s_dict_Jmena (ID, Jmeno, Source_Count, CALLAREL_Count) VALUES (@p0, @p1, @p2, 1)";

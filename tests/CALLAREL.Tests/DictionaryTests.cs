@@ -1,4 +1,3 @@
-using System.IO;
 using CALLAREL.eFlow.Alvenix;
 using CALLAREL.eFlow.ValidationUtility;
 using Xunit;
@@ -11,6 +10,10 @@ namespace CALLAREL.Tests
       {
          Assert.NotNull(DictionaryServer.ConnectionString);
          eFLOW.CheckProvider.softChecker.Clear();
+         FormDefinition.Write("SML", "<Row><Cell><Data>FieldName</Data></Cell><Cell><Data>DictionaryName</Data></Cell><Cell><Data>MinOccurrences</Data></Cell></Row>" +
+            "<Row><Cell><Data>Mesto</Data></Cell><Cell><Data> Mesta </Data></Cell><Cell><Data>15</Data></Cell></Row>" +
+            "<Row><Cell><Data>Obce</Data></Cell><Cell><Data>Obec</Data></Cell><Cell><Data>25</Data></Cell></Row>");
+         DefConfig.Initialize(FormDefinition.Folder, "SML");
       }
 
       [Theory]
@@ -41,20 +44,27 @@ namespace CALLAREL.Tests
       [Fact]
       public void UniversalDictionaryFromDefSuggestsTheDictionaryWord()
       {
-         string folder = Path.Combine(Path.GetTempPath(), "formdef");
-         Directory.CreateDirectory(folder);
-         File.WriteAllText(Path.Combine(folder, "Form_SML.xls.xml"),
-            "<Workbook xmlns='urn:schemas-microsoft-com:office:spreadsheet' xmlns:ss='urn:schemas-microsoft-com:office:spreadsheet'><Worksheet ss:Name='Def'><Table>" +
-            "<Row><Cell><Data ss:Type='String'>FieldName</Data></Cell><Cell><Data ss:Type='String'>DictionaryName</Data></Cell></Row>" +
-            "<Row><Cell><Data ss:Type='String'>Mesto</Data></Cell><Cell><Data ss:Type='String'> Mesta </Data></Cell></Row>" +
-            "</Table></Worksheet></Workbook>");
-         DefConfig.Initialize(folder, "SML");
          string hit = "brno", miss = "runtá";
 
          Assert.Equal("", Validation.ValidateUniversalDictionaryFromDef("SML", "Mesto", new CALLARELConfigConstants(), ref hit));
          Assert.Equal("Tato hodnota není ve slovníku.", Validation.ValidateUniversalDictionaryFromDef("SML", "mesto", new CALLARELConfigConstants(), ref miss));
          Assert.Equal("BRUNTÁL", miss);
          Assert.Null(DefConfig.GetConfigValue("SML", "DictionaryName", "Ulice"));
+      }
+
+      [Fact]
+      public void ConditionValidationsNeedEnoughOccurrences()
+      {
+         var constants = new CALLARELConfigConstants();
+         string values = "brno,  bruntal", oneValue = "brno", rare = "Praha", diacritics = "plzen";
+
+         Assert.Equal("2. hodnota není ve slovníku", Validation.ValidateUniversalDictionaryFromDefMoreValuesCondition("SML", "Mesto", constants, true, ref values));
+         Assert.Equal("BRNO,BRUNTÁL", values);
+         Assert.Equal("", Validation.ValidateUniversalDictionaryFromDefMoreValuesCondition("SML", "Mesto", constants, false, ref oneValue));
+         Assert.Equal("Tato hodnota není ve slovníku.", Validation.ValidateUniversalDictionaryFromDefCondition("SML", "Obce", constants, DictionaryValidationType.STRICT, ref rare));
+         Assert.Equal("Praha", rare);
+         Assert.Equal("Tato hodnota není ve slovníku.", Validation.ValidateUniversalDictionaryFromDefCondition("SML", "Obce", constants, DictionaryValidationType.DIACRITICS, ref diacritics));
+         Assert.Equal("PLZEŇ", diacritics);
       }
 
       [Theory]

@@ -624,7 +624,7 @@ namespace CALLAREL.eFlow.Alvenix
                 dat = oFieldData.Contents;
                 // Eight characters with no separators are read as ddMMyyyy. Example: "01022000"
                 // becomes "01.02.2000". Only the checked copy is reformatted, not the field.
-                if (oFieldData.Contents.Length == 8)
+                if (oFieldData.Contents.Length == 8 && !oFieldData.Contents.Contains('.'))
                 {
                     dat = string.Format("{0}.{1}.{2}", oFieldData.Contents.Substring(0, 2), oFieldData.Contents.Substring(2, 2),
                         oFieldData.Contents.Substring(4, 4));
