@@ -70,6 +70,7 @@ namespace TiS.Core.eFlowAPI
       string get_NamedUserTags(string name);
       void set_NamedUserTags(string name, string value);
       void RemoveFieldLink(string name);
+      void RemoveFieldTableLink(string name);
    }
 
    public interface ITisFormData
@@ -112,10 +113,15 @@ namespace TiS.Core.eFlowAPI
       void set_SpecialTags(short index, string value);
    }
 
-   /// <summary>Field tables: the stand-in's batches hold none.</summary>
+   /// <summary>Field tables, known here by name only.</summary>
    public interface ITisFieldTableData
    {
       string Name { get; }
+   }
+
+   public class TisFieldTableData : ITisFieldTableData
+   {
+      public string Name { get; set; }
    }
 
    public class TisCollectionData : TisTaggedData, ITisCollectionData
@@ -175,11 +181,8 @@ namespace TiS.Core.eFlowAPI
       public TisList<ITisFieldData> LinkedFields { get; } = new TisList<ITisFieldData>();
       public TisList<ITisFieldTableData> LinkedFieldTables { get; } = new TisList<ITisFieldTableData>();
 
-      public void RemoveFieldLink(string name)
-      {
-         LinkedFields.Items.RemoveAll(field => field.Name == name);
-         LinkedFieldTables.Items.RemoveAll(table => table.Name == name);
-      }
+      public void RemoveFieldLink(string name) => LinkedFields.Items.RemoveAll(field => field.Name == name);
+      public void RemoveFieldTableLink(string name) => LinkedFieldTables.Items.RemoveAll(table => table.Name == name);
    }
 
    public class TisFormData : ITisFormData
@@ -204,6 +207,14 @@ namespace TiS.Core.eFlowAPI
          var group = new TisFieldGroupData(this, name);
          LinkedFieldGroups.Items.Add(group);
          return group;
+      }
+
+      /// <summary>Adds a field table to this form, linked to the given page.</summary>
+      public void AddFieldTable(string name, TisPageData page)
+      {
+         var table = new TisFieldTableData { Name = name };
+         FieldTables.Items.Add(table);
+         page.LinkedFieldTables.Items.Add(table);
       }
 
       public ITisFieldData get_Field(string name) => Fields.FirstOrDefault(field => field.Name == name);

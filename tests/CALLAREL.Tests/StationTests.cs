@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using CALLAREL.eFlow.Alvenix;
 using eFLOW;
 using TiS.Applications.eFlowProcessShell;
@@ -58,6 +59,7 @@ namespace CALLAREL.Tests
          marked.Page(1).NamedUserTags["Barcode"] = "x12345Ay";
          var plain = new Batch(pages: 2);
          plain.Field("Jmeno", "Jan", 1);
+         plain.Form.AddFieldTable("Polozky", plain.Page(1));
          bool abort = false, canPut = true;
 
          StationAPI.PageSkipped = false;
@@ -67,7 +69,7 @@ namespace CALLAREL.Tests
          Assert.True(StationAPI.PageSkipped);
 
          new PageOCR().OnPrePutCollections(marked.Csm, ref canPut);
-         new PageOCR().OnPrePutCollections(plain.Csm, ref canPut);
+         Assert.True(Task.Run(() => new PageOCR().OnPrePutCollections(plain.Csm, ref canPut)).Wait(10000));
 
          Assert.Equal(new[] { "Form1" }, marked.Collection.Forms.Select(f => f.Name));
          Assert.Equal(new[] { "FP0001", "FP0002" }, plain.Collection.Forms.Select(f => f.Name));
@@ -129,8 +131,9 @@ namespace CALLAREL.Tests
       {
          var batch = new Batch(pages: 11);
          batch.Field("Jmeno", "Jan");
+         batch.Form.AddFieldTable("Polozky", batch.Page(0));
 
-         new DualMatch().MakeBatchOnePageOneForm(batch.Collection);
+         Assert.True(Task.Run(() => new DualMatch().MakeBatchOnePageOneForm(batch.Collection)).Wait(10000));
 
          Assert.Equal(11, batch.Collection.Forms.Count);
          Assert.Equal("FP000B", batch.Page(10).ParentForm.Name);

@@ -142,7 +142,7 @@ namespace CALLAREL.eFlow.Alvenix
         private void ClearPageLinks(ITisPageData Page)
         {
             while (Page.LinkedFields.Count > 0) Page.RemoveFieldLink(Page.LinkedFields.GetByIndex(0).Name);
-            while (Page.LinkedFieldTables.Count > 0) Page.RemoveFieldLink(Page.LinkedFieldTables.GetByIndex(0).Name);
+            while (Page.LinkedFieldTables.Count > 0) Page.RemoveFieldTableLink(Page.LinkedFieldTables.GetByIndex(0).Name);
         }
 
         /// <summary>

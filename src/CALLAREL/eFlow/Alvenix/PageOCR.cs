@@ -100,7 +100,7 @@ namespace CALLAREL.eFlow.Alvenix
             while (Page.LinkedFields.Count > 0)
                 Page.RemoveFieldLink(Page.LinkedFields.GetByIndex(0).Name);
             while (Page.LinkedFieldTables.Count > 0)
-                Page.RemoveFieldLink(Page.LinkedFieldTables.GetByIndex(0).Name);
+                Page.RemoveFieldTableLink(Page.LinkedFieldTables.GetByIndex(0).Name);
         }
     }
 }
