@@ -44,11 +44,13 @@ namespace CALLAREL.Tests
       [Fact]
       public void UniversalDictionaryFromDefSuggestsTheDictionaryWord()
       {
-         string hit = "brno", miss = "runtá";
+         string hit = "brno", miss = "runtá", accents = "bruntal";
 
          Assert.Equal("", Validation.ValidateUniversalDictionaryFromDef("SML", "Mesto", new CALLARELConfigConstants(), ref hit));
          Assert.Equal("Tato hodnota není ve slovníku.", Validation.ValidateUniversalDictionaryFromDef("SML", "mesto", new CALLARELConfigConstants(), ref miss));
          Assert.Equal("BRUNTÁL", miss);
+         Validation.ValidateUniversalDictionaryFromDef("SML", "Mesto", new CALLARELConfigConstants(), ref accents);
+         Assert.Equal("BRUNTÁL", accents);
          Assert.Null(DefConfig.GetConfigValue("SML", "DictionaryName", "Ulice"));
       }
 
@@ -65,6 +67,7 @@ namespace CALLAREL.Tests
          Assert.Equal("Praha", rare);
          Assert.Equal("Tato hodnota není ve slovníku.", Validation.ValidateUniversalDictionaryFromDefCondition("SML", "Obce", constants, DictionaryValidationType.DIACRITICS, ref diacritics));
          Assert.Equal("PLZEŇ", diacritics);
+         Assert.Equal("BRUNTÁL", DictionaryDatabase.GetSimilarWordCondition("Mesta", "bruntal", 15, constants));
       }
 
       [Theory]

@@ -185,7 +185,7 @@ namespace CALLAREL.eFlow.ValidationUtility
                     cmd = new SqlCommand(@"SELECT Dictionary.Value
             FROM Dictionary INNER JOIN
             DictionaryList ON Dictionary.ID_dict = DictionaryList.ID
-            WHERE (DictionaryList.Name = @name) AND (Dictionary.Value COLLATE SQL_Latin1_General_CP1251_CI_AS LIKE '%' + @pattern + '%')"
+            WHERE (DictionaryList.Name = @name) AND (Dictionary.Value COLLATE SQL_Latin1_General_CP1_CI_AI LIKE '%' + @pattern + '%')"
                     , connection);
                     cmd.Parameters.AddWithValue("@name", dictionaryName);
                     cmd.Parameters.AddWithValue("@pattern", value.Replace(" ", "%"));
@@ -343,7 +343,7 @@ namespace CALLAREL.eFlow.ValidationUtility
                     cmd = new SqlCommand(@"SELECT Dictionary.Value
             FROM Dictionary INNER JOIN
             DictionaryList ON Dictionary.ID_dict = DictionaryList.ID
-            WHERE (DictionaryList.Name = @name) AND (Dictionary.Value COLLATE SQL_Latin1_General_CP1251_CI_AS LIKE '%' + @pattern + '%') AND (Original = 1 OR Occurrences >= @occurrences )"
+            WHERE (DictionaryList.Name = @name) AND (Dictionary.Value COLLATE SQL_Latin1_General_CP1_CI_AI LIKE '%' + @pattern + '%') AND (Original = 1 OR Occurrences >= @occurrences )"
                     , connection);
                     cmd.Parameters.AddWithValue("@name", dictionaryName);
                     cmd.Parameters.AddWithValue("@pattern", value.Replace(" ", "%"));
