@@ -104,6 +104,7 @@ namespace CALLAREL.Tests
       [InlineData("9002015674", "Chybné rodné číslo. Nesouhlasí modulo.")]
       [InlineData("9002305675", "Chybné datum v rodném čísle.")]
       [InlineData("12345", "Chybný formát rodného čísla. Rodné číslo je 9 nebo 10 číslic.")]
+      [InlineData("+50101123", "Chybný formát rodného čísla. Rodné číslo je 9 nebo 10 číslic.")]
       public void SoftCheckRcChecksTheBirthNumber(string value, string message)
       {
          Assert.Equal((message == null ? 0 : 1, message), Call(functions.SoftCheckRC, value));
@@ -129,6 +130,7 @@ namespace CALLAREL.Tests
       [InlineData("SML", "SML_1", "Jine", "1234567880", 0, null)]
       [InlineData("JINY", "SML_1", "CisloSmlouvy2", "1234567899", 1, "Chyba: Predchozi formular neni typu SML. Zkontrolujte vystup z kodaku!")]
       [InlineData("SML", "SML", "CisloSmlouvy2", "1234567890", 1, "Chyba v kontrolním číslu.")]
+      [InlineData("SML", "SML", "CisloSmlouvy2", "3000000004", 0, null)]
       [InlineData("SML", "SML", "CisloSmlouvy2", "5", 2, "Při validaci došlo k chybě.")]
       public void SoftCheckCisloSmlouvyChecksDigitAndFirstPage(string firstType, string secondType, string field, string value, int result, string message)
       {

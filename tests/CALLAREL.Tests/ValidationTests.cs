@@ -16,6 +16,7 @@ namespace CALLAREL.Tests
       [InlineData("", true)]
       [InlineData("5", false)]
       [InlineData("100", true)]
+      [InlineData("123x", false)]
       public void Modulo11(string value, bool valid)
       {
          Assert.Equal(valid, Validation.ValidateModulo11(value));
@@ -122,6 +123,15 @@ namespace CALLAREL.Tests
          Assert.Equal("1 2 3", omr);
          omr = "2 1 2";
          Assert.Equal("Pole obsahuje více stejných hodnot", Validation.CheckOmrArray(ref omr));
+      }
+
+      [Fact]
+      public void BirthNumberMatchesABirthDateWithAOneDigitMonth()
+      {
+         var check = new RCvsDatNar();
+         check.Kontrola("5", "3", "1990", "900305", "0001");
+         check.SetValues("5", "3", "1990", "900305");
+         Assert.True(check.CanChange());
       }
 
       [Fact]

@@ -87,12 +87,12 @@ namespace CALLAREL.eFlow.Alvenix
 
         /// <summary>
         /// Appends a check digit to the digit string C and returns C followed by that digit. The
-        /// string must be numeric and fit an Int32 once multiplied by 10, or Convert throws.
+        /// string must be numeric and fit an Int64, or Convert throws.
         /// </summary>
         private string KCS(string C)
         {
             int[] B = new int[9];
-            int KCS = 0;
+            long KCS = 0;
             int i = 0, j = 0, n = 0, nKCT = 0, n9 = 0, l9 = 0;
 
             // vahy
@@ -121,7 +121,7 @@ namespace CALLAREL.eFlow.Alvenix
 
             // Leading zeros of C are lost here, so the returned string is shorter than C followed
             // by the digit.
-            KCS = Convert.ToInt32(C) * 10 + j;
+            KCS = Convert.ToInt64(C) * 10 + j;
 
             return KCS.ToString();
         }

@@ -265,9 +265,8 @@ namespace CALLAREL.eFlow.ValidationUtility
             {
                 if (!(Int32.TryParse(rodcis[2].ToString(), out rodcis2Zadana))) return false;
                 if (!(Int32.TryParse(datNarReverseCoup[2].ToString(), out datNarZadana))) return false;
-                // The date's month tens digit must be 1 or 2 to be compared. A month like 05 has
-                // tens digit 0 and fails here even when the digits agree.
-                if (!KontrolaCisloRozsah(1, 2, datNarReverseCoup[2])) return false;
+                // The date's month tens digit must be 0 or 1 to be compared.
+                if (!KontrolaCisloRozsah(0, 1, datNarReverseCoup[2])) return false;
                 if (pohlavi == 2)
                 {
                     rodcis2Zadana -= 5;

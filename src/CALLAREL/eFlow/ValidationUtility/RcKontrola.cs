@@ -14,8 +14,8 @@ namespace CALLAREL.eFlow.ValidationUtility
         {
             long rcLong;
 
-            // The length test comes before parsing, and TryParse also accepts a leading sign.
-            if (rodneCislo.Length < 9 || rodneCislo.Length > 10 || !long.TryParse(rodneCislo, out rcLong))
+            // The length test comes before parsing, which takes digits only.
+            if (rodneCislo.Length < 9 || rodneCislo.Length > 10 || !long.TryParse(rodneCislo, NumberStyles.None, CultureInfo.InvariantCulture, out rcLong))
             {
                 return RCStatus.CISLICEFAIL;
             }

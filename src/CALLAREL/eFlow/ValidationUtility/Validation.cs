@@ -68,9 +68,10 @@ namespace CALLAREL.eFlow.ValidationUtility
         if (!long.TryParse(value.Substring(0, value.Length - 1), out cislo))
             return false;
 
-        // Throws FormatException if the last character is not a digit, because int.Parse is used
-        // here rather than TryParse.
-        int poslednicislice = int.Parse(value.Substring(value.Length - 1, 1));
+        // A last character that is not a digit fails the check.
+        int poslednicislice;
+        if (!int.TryParse(value.Substring(value.Length - 1, 1), out poslednicislice))
+            return false;
         // Check digit is (number mod 11) mod 10, so remainder 10 maps to 0. Example: 123 mod 11 =
         // 2, so "1232" passes.
         int vysledek = (int) ((cislo % 11) % 10);
