@@ -62,14 +62,16 @@ namespace eFLOW
       }
 
       /// <summary>
-      /// The parameter is passed as a single path; any failure during the delete is swallowed and
-      /// reported as false.
+      /// Deletes every file that the mask (a folder and a file name with wildcards) matches; any
+      /// failure during the delete is swallowed and reported as false.
       /// </summary>
       public static bool SafeDeleteFiles(string inFileMask)
       {
          try
          {
-            System.IO.File.Delete(inFileMask);
+            string folder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(inFileMask));
+            foreach (string file in System.IO.Directory.GetFiles(folder, System.IO.Path.GetFileName(inFileMask)))
+               System.IO.File.Delete(file);
             return true;
          }
          catch { return false; }

@@ -55,10 +55,15 @@ namespace eFLOW
             else
             {
                 // A changed value replaces the entry, so the counter restarts and the warning is
-                // shown again.
+                // shown again; a changed value with no error drops the entry and passes.
                 if (contentValue != found.LastFieldValue)
                 {
                     softChecker.Remove(found);
+                    if (item.ErrorCode.Equals(0))
+                    {
+                        ErrorMessage = string.Empty;
+                        return 0;
+                    }
                     softChecker.Add(item);
                 }
                 else

@@ -55,9 +55,11 @@ namespace CALLAREL.Tests
          field.Contents = "examplesk";
          functions.SoftCheckDomain(batch.Csm, field, field.Contents, ref result);
          Assert.Equal(1, result);
+         Call(functions.SoftCheckICO, "2559664", batch, "ICO");
          field.Contents = "example.sk";
          functions.SoftCheckDomain(batch.Csm, field, field.Contents, ref result);
          Assert.Equal(0, result);
+         Assert.Equal("Nevalidní adresa domény, zkontrolujte tečku.", field.Setup.get_LinkedRuleByIndex(0).GetParameter("InvalidMessage"));
          Assert.Equal(0, Call(functions.SoftCheckDomain, "example.cz", batch, "Web").Item1);
       }
 

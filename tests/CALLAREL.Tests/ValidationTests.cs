@@ -172,11 +172,14 @@ namespace CALLAREL.Tests
          Assert.StartsWith("[FatalError] CALLAREL: Test(Run): Error", batch.Csm.Logger.Lines.Last());
          Assert.EndsWith("- boom.", batch.Csm.Logger.Lines.Last());
 
-         string file = Path.GetTempFileName();
-         Assert.True(CALLARELGlobalModule.SafeDeleteFiles(file));
-         Assert.False(File.Exists(file));
-         Directory.CreateDirectory(file);
-         Assert.False(CALLARELGlobalModule.SafeDeleteFiles(file));
+         string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+         Directory.CreateDirectory(folder);
+         File.WriteAllText(Path.Combine(folder, "a.tmp"), "");
+         File.WriteAllText(Path.Combine(folder, "b.tmp"), "");
+         File.WriteAllText(Path.Combine(folder, "c.xml"), "");
+         Assert.True(CALLARELGlobalModule.SafeDeleteFiles(Path.Combine(folder, "*.tmp")));
+         Assert.Equal(new[] { "c.xml" }, Directory.GetFiles(folder).Select(Path.GetFileName));
+         Assert.False(CALLARELGlobalModule.SafeDeleteFiles(Path.Combine(folder, "missing", "*.tmp")));
       }
 
       [Fact]

@@ -263,8 +263,8 @@ namespace CALLAREL.eFlow.Alvenix
                     }
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            { Logger.writeError(oCSM, ex); }
 
             base.OnPostPageIdHook(oCSM, oPageImage, oROIList, oPageId, oPageMatch, ref MatchCode);
         }
