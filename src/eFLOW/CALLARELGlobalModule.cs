@@ -17,11 +17,7 @@ namespace eFLOW
       /// </summary>
       public static void LogError(Exception ErrorObject, TisClientServicesModule CSM, string src, string fnc)
       {
-         string tmpSource = ErrorObject.Source;
-         string tmpMessage = ErrorObject.Message;
-         string tmpDLL = ErrorObject.StackTrace;
-
-         CSM.Logger.RequestMessageLog(src + "(" + fnc + "): Error (source:" + tmpSource + ";dll:" + tmpDLL + ") - " + tmpMessage + "." + Environment.NewLine, "CALLAREL", TisCALLARELMessageType.FatalError, 0, 0);
+         CSM.Logger.RequestMessageLog(src + "(" + fnc + "): Error (source:" + ErrorObject.Source + ";dll:" + ErrorObject.StackTrace + ") - " + ErrorObject.Message + "." + Environment.NewLine, "CALLAREL", TisCALLARELMessageType.FatalError, 0, 0);
       }
 
       /// <summary>

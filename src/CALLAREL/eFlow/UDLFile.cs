@@ -32,7 +32,7 @@ namespace CALLAREL.eFlow
 
             // Reads [oledb] Provider from the UDL file as an INI file. Returns null when the key
             // is missing or empty, and the result holds only the provider, nothing else.
-            uint cnt = GetPrivateProfileString("oledb", "Provider", "", Provider, 255, FileName);
+            GetPrivateProfileString("oledb", "Provider", "", Provider, 255, FileName);
             if (Provider != null && Provider.Length > 0)
                 ConnectionString = "Provider=" + Provider.ToString();
             return ConnectionString;

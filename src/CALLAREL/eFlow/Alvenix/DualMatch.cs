@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using eFLOW;
 using TiS.Core.eFlowAPI;
 using TiS.Core.eFlowAPI.Events.IPEServices;
@@ -48,7 +47,7 @@ namespace CALLAREL.eFlow.Alvenix
             {
                 // The event page number is one-based while get_PageByIndex is zero-based, so page
                 // 1 maps to index 0.
-                int nPageID = int.Parse(nPageNumber.ToString()) - 1;
+                int nPageID = nPageNumber - 1;
 
                 // Requires OnCollectionChanged to have run first; otherwise currentCollectionData
                 // is null, the call throws and the page is stamped as reject.
@@ -222,8 +221,6 @@ namespace CALLAREL.eFlow.Alvenix
                 {
                     bool emptyPageId = false;
                     ITisPageData currentPage = Collection.Pages.GetByIndex(this.currentPageNumber);
-                    ITisPageData prevPage = null;
-                    if (this.currentPageNumber > 0) prevPage = Collection.Pages.GetByIndex(this.currentPageNumber - 1);
 
                     try
                     {
@@ -242,8 +239,6 @@ namespace CALLAREL.eFlow.Alvenix
                             string efi = String.Format("E_{0}_1_01", documentType);
                             Logger.writeDebug(oCSM, "Forcuju EFI: {0}", efi);
 
-
-                            string flowType = Collection.FlowType;
 
                             // The old region list is cleared before loading the forced template's
                             // regions so the two sets do not mix.

@@ -55,7 +55,7 @@ namespace CALLAREL.eFlow.Alvenix
                 // "100000005" gives 6*1 + 1*5 = 11, so it passes.
                 for (int i = 0; i < cisloUctu.Length; i++)
                 {
-                    int c = 1;
+                    int c;
                     if (lastEnum.MoveNext() == false)
                     {
                         lastEnum.Reset();
@@ -111,7 +111,7 @@ namespace CALLAREL.eFlow.Alvenix
             j = 0; nKCT = C.Length; n9 = nKCT; if (n9 > 9) n9 = 9;
             for (l9 = 0; l9 <= n9 - 1; l9++)
             {
-                n = Convert.ToInt32(((string)(C.Substring((int)(nKCT - l9 - 1), 1))));
+                n = Convert.ToInt32(C.Substring(nKCT - l9 - 1, 1));
                 j = j + n * B[l9];
             }
 
@@ -985,11 +985,9 @@ namespace CALLAREL.eFlow.Alvenix
             string cpath = CALLARELConfig.GetParamFromConfig("SQLSettings", "connectionString", "", new CALLARELConfigConstants());
             SqlConnection conn = new SqlConnection(cpath);
 
-            string query = "";
-
             // The match ignores case and accents. Only names seen more than 10 times in total
             // count. The value goes to LIKE, so '%' or '_' in it act as wildcards.
-            query = "select count(ID) from s_dict_Jmena where (Jmeno COLLATE SQL_Latin1_General_CP1_CI_AI LIKE @Jmeno) and (Source_Count + CALLAREL_Count) > 10";
+            string query = "select count(ID) from s_dict_Jmena where (Jmeno COLLATE SQL_Latin1_General_CP1_CI_AI LIKE @Jmeno) and (Source_Count + CALLAREL_Count) > 10";
 
             SqlCommand cmd = new SqlCommand(query, conn);
             cmd.Parameters.AddWithValue("@Jmeno", RemoveBadChars(Value));
@@ -1042,9 +1040,7 @@ namespace CALLAREL.eFlow.Alvenix
             string cpath = CALLARELConfig.GetParamFromConfig("SQLSettings", "connectionString", "", new CALLARELConfigConstants());
             SqlConnection conn = new SqlConnection(cpath);
 
-            string query = "";
-
-            query = "select count(ID) from s_dict_Prijmeni where (Prijmeni COLLATE SQL_Latin1_General_CP1_CI_AI LIKE @Prijmeni) and (Source_Count + CALLAREL_Count) > 10";
+            string query = "select count(ID) from s_dict_Prijmeni where (Prijmeni COLLATE SQL_Latin1_General_CP1_CI_AI LIKE @Prijmeni) and (Source_Count + CALLAREL_Count) > 10";
 
             SqlCommand cmd = new SqlCommand(query, conn);
             cmd.Parameters.AddWithValue("@Prijmeni", RemoveBadChars(Value));

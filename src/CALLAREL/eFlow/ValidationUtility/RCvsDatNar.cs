@@ -205,9 +205,7 @@ namespace CALLAREL.eFlow.ValidationUtility
             // to the character checks.
             if (!rodcis.Contains("*") && !rodcisKonc.Contains("*"))
             {
-                var status = RCStatus.VALID;
-
-                status = RcKontrola.kontrolujRC(rodcis + rodcisKonc);
+                var status = RcKontrola.kontrolujRC(rodcis + rodcisKonc);
                 if (status != RCStatus.VALID)
                 {
                     return false;

@@ -51,9 +51,7 @@ namespace CALLAREL.eFlow.ValidationUtility
                 long subtraction = rcLong / 10;
                 int moduloRemainder = (int)(rcLong % 10);
 
-                long moduloResult = 0;
-
-                moduloResult = subtraction % 11;
+                long moduloResult = subtraction % 11;
                 // A remainder of 10 is expected to carry a check digit of 0. For example,
                 // 780123456 mod 11 must equal the last digit.
                 if (moduloResult == 10)

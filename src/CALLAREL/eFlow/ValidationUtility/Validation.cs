@@ -689,7 +689,7 @@ namespace CALLAREL.eFlow.ValidationUtility
 
       while (i != 0)
       {
-        int remainder = (int)i % 36;
+        int remainder = i % 36;
         sb.Insert(0, alph[remainder]);
         i /= 36;
       }
