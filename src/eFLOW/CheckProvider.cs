@@ -33,12 +33,12 @@ namespace eFLOW
         public static int SoftCheck(ITisClientServicesModule oCSM, ITisFieldData oFieldData, int errorCode)
         {
             Eflow.SetLastValidatedFieldStatus(oFieldData, true);
-            int x = oFieldData.ParentPage.OrderInBatch;
+            int pageNumber = oFieldData.ParentPage.OrderInBatch;
             string fieldName = oFieldData.Name;
             string contentValue = oFieldData.Contents;
 
             // A new entry starts with a counter of 1.
-            TestField item = new TestField(errorCode,x, fieldName,contentValue,1);
+            TestField item = new TestField(errorCode,pageNumber, fieldName,contentValue,1);
          
             // Entries are keyed by field name and page order in the batch, not by batch.
             TestField found = softChecker.Find(tf => tf.CurrentFieldName.Equals(item.CurrentFieldName) && tf.CurrentPageNumber.Equals(item.CurrentPageNumber));

@@ -25,7 +25,7 @@ namespace CALLAREL.eFlow.Alvenix
         /// Matches EvidencniCislo fields only on pages whose documentType tag starts with 37 or 38,
         /// three digits and one word character, e.g. "37123A".
         /// </summary>
-        private bool findEvidencniCisloIntegra_predicate1(ITisFieldData field) => field.Name.Contains("EvidencniCislo") && FreedomDocType.IsMatch(field.ParentPage.NamedUserTags["documentType"]);
+        private bool isEvidencniCisloOnFreedomPage(ITisFieldData field) => field.Name.Contains("EvidencniCislo") && FreedomDocType.IsMatch(field.ParentPage.NamedUserTags["documentType"]);
 
         /// <summary>
         /// Calls the core's version of the method.
@@ -173,7 +173,7 @@ namespace CALLAREL.eFlow.Alvenix
 
         public void findEvidencniCisloIntegra(ITisClientServicesModule oCSM)
         {
-            var fields = oCSM.Dynamic.AvailableCollections.Cast<ITisCollectionData>().SelectMany(collection => collection.Forms.Cast<ITisFormData>().SelectMany(form => form.Fields.Cast<ITisFieldData>().Where(findEvidencniCisloIntegra_predicate1)).ToArray());
+            var fields = oCSM.Dynamic.AvailableCollections.Cast<ITisCollectionData>().SelectMany(collection => collection.Forms.Cast<ITisFormData>().SelectMany(form => form.Fields.Cast<ITisFieldData>().Where(isEvidencniCisloOnFreedomPage)).ToArray());
             // Not anchored, so any part holding ten digits in a row matches, including a longer
             // run.
             Regex rgx = new Regex(@"\d{10}");

@@ -178,8 +178,8 @@ namespace CALLAREL.eFlow.ValidationUtility
                 {
                     // A guessed year needs a known century or a partly known one; "*0" and "*9"
                     // allow a hidden first digit. The length was already checked to be four.
-                    String esika = datNarRok.Substring(0, 2);
-                    if (esika != "19" && esika != "20" && esika != "1*" && esika != "2*" && esika != "*0" && esika != "*9")
+                    String stoleti = datNarRok.Substring(0, 2);
+                    if (stoleti != "19" && stoleti != "20" && stoleti != "1*" && stoleti != "2*" && stoleti != "*0" && stoleti != "*9")
                         return false;
                     if (datNarRok[2] != '*' && !KontrolaZnakNaCislo(datNarRok[2])) return false;
                     if (datNarRok[3] != '*' && !KontrolaZnakNaCislo(datNarRok[3])) return false;

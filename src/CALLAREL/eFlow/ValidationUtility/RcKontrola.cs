@@ -35,16 +35,16 @@ namespace CALLAREL.eFlow.ValidationUtility
                 if (mesic > 20)
                     mesic -= 20;
 
-                int sroka = DateTime.Now.Year % 100;
-                bool rokfail = false;
+                int aktualniRok = DateTime.Now.Year % 100;
+                bool rok20xx = false;
                 // Two-digit years up to the current year's last two digits are taken as 20xx; only
                 // years 54 to 99 remain valid as 19xx.
-                if (rok >= 0 && rok <= sroka)
+                if (rok >= 0 && rok <= aktualniRok)
                 {
-                    rokfail = true;
+                    rok20xx = true;
                     century = 20;
                 }
-                if ((rok > 99 || rok < 54) && !rokfail)
+                if ((rok > 99 || rok < 54) && !rok20xx)
                 {
                     return RCStatus.ROKFAIL;
                 }

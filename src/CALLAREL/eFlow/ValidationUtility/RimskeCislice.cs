@@ -58,7 +58,7 @@ namespace CALLAREL.eFlow.ValidationUtility
          // otherwise one letter, e.g. MCMXC gives 1000 + 900 + 90 = 1990.
          while (hodnota.Length > 0)
          {
-            bool byloPreferovano = false;
+            bool nebyloPreferovano = false;
             if (hodnota.Length >= 2)
             {
 
@@ -69,12 +69,12 @@ namespace CALLAREL.eFlow.ValidationUtility
                   hodnota = hodnota.Substring(2);
                }
                else
-                  byloPreferovano = true;
+                  nebyloPreferovano = true;
             }
             else
-               byloPreferovano = true;
+               nebyloPreferovano = true;
 
-            if (byloPreferovano)
+            if (nebyloPreferovano)
             {
                string pom = hodnota.Substring(0, 1);
                // Any character that is not a Roman numeral throws. The order of the letters is not

@@ -591,25 +591,25 @@ namespace CALLAREL.eFlow.ValidationUtility
         if (dictValues.Length == 0)
             return "";
 
-        string[] loanedValues = fieldValue.Split(new char[]{' ', ',', ';'}, StringSplitOptions.RemoveEmptyEntries);
-        int[] loanedValuesInt = new int[loanedValues.Length];
+        string[] enteredValues = fieldValue.Split(new char[]{' ', ',', ';'}, StringSplitOptions.RemoveEmptyEntries);
+        int[] enteredValuesInt = new int[enteredValues.Length];
         int y;
 
-        for (int x = 0; x < loanedValues.Length; x++)
+        for (int x = 0; x < enteredValues.Length; x++)
         {
-            if (Int32.TryParse(loanedValues[x], out y))
-                loanedValuesInt[x] = y;
+            if (Int32.TryParse(enteredValues[x], out y))
+                enteredValuesInt[x] = y;
             else
-                loanedValuesInt[x] = -1;
+                enteredValuesInt[x] = -1;
         }
 
         // A lone 0 means nothing marked and is accepted even when 0 is not a dictionary value.
-        if (loanedValuesInt.Length == 1 && loanedValuesInt[0] == 0)
+        if (enteredValuesInt.Length == 1 && enteredValuesInt[0] == 0)
             return "";
 
-        for (int x = 0; x < loanedValuesInt.Length; x++)
+        for (int x = 0; x < enteredValuesInt.Length; x++)
         {
-            if (Array.IndexOf(dictValues, loanedValuesInt[x]) == -1)
+            if (Array.IndexOf(dictValues, enteredValuesInt[x]) == -1)
             {
                 return "Neplatná hodnota, zkontolujte správnost součtu.";
             }
